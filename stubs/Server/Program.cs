@@ -68,11 +68,11 @@ app.MapPut("joborder", (AuftragsDataShop job) =>
     }
 });
 
-app.MapPut("joborder/{id:int}", (int id) => Record(id, "done", s => s.Done = true));
-app.MapPut("joborder/error/{id:int}", (int id) => Record(id, "failed", s => s.Failed = true));
+app.MapPut("joborder/{id:int}", (int id) => Record(() => jobs.GetValueOrDefault(id), "done", s => s.Done = true));
+app.MapPut("joborder/error/{id:int}", (int id) => Record(() => jobs.GetValueOrDefault(id), "failed", s => s.Failed = true));
 
 app.MapPut("joborder/status/{step}/{id:int}", (string step, int id) =>
-    statusSteps.Contains(step) ? Record(id, $"step {step} done", s => s.StepsDone.Add(step)) : Results.NotFound());
+    statusSteps.Contains(step) ? Record(() => jobs.GetValueOrDefault(id), $"step {step} done", s => s.StepsDone.Add(step)) : Results.NotFound());
 
 app.MapPut("joborder/reprint/bauf/{mand:int}/{aufnr:int}", (int mand, int aufnr) =>
     Redo(mand, aufnr, "reprint bauf"));
@@ -119,36 +119,27 @@ app.Run();
 
 JobState? Find(int mand, int aufnr) => jobs.Values.FirstOrDefault(s => s.Job.Mand == mand && s.Job.Aufnr == aufnr);
 
-IResult Record(int id, string what, Action<JobState> change)
+/// <summary>
+/// Applies a change to the job the lookup finds and writes one console line, or answers 404.
+/// </summary>
+IResult Record(Func<JobState?> find, string what, Action<JobState> change)
 {
     lock (jobs)
     {
-        if (!jobs.TryGetValue(id, out var state))
-        {
-            return Results.NotFound();
-        }
-
-        change(state);
-        Console.WriteLine($"job {id}: {what}");
-        return Results.Ok();
-    }
-}
-
-IResult Redo(int mand, int aufnr, string what)
-{
-    lock (jobs)
-    {
-        var state = Find(mand, aufnr);
+        var state = find();
         if (state is null)
         {
             return Results.NotFound();
         }
 
-        state.Redone.Add(what);
-        Console.WriteLine($"job {state.Job.Id} (mand {mand}, aufnr {aufnr}): {what} requested");
+        change(state);
+        Console.WriteLine($"job {state.Job.Id}: {what}");
         return Results.Ok();
     }
 }
+
+IResult Redo(int mand, int aufnr, string what) =>
+    Record(() => Find(mand, aufnr), $"{what} requested (mand {mand}, aufnr {aufnr})", s => s.Redone.Add(what));
 
 /// <summary>
 /// A stored job with what has been recorded for it.
