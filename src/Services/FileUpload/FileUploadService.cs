@@ -38,10 +38,10 @@ public class FileUploadService : IFileUploadService
 
         content.Add(streamContent, "file", fileName);
 
-        var response = await _client.PostAsync("FileUpload/upload", content, cancellationToken);
+        using var response = await _client.PostAsync("FileUpload/upload", content, cancellationToken);
         response.EnsureSuccessStatusCode();
 
-        var responseStream = await response.Content.ReadAsStreamAsync(cancellationToken);
+        await using var responseStream = await response.Content.ReadAsStreamAsync(cancellationToken);
         // Returns null only when the response body is the JSON literal null.
         return await JsonSerializer.DeserializeAsync<FileUploadResult>(responseStream, JsonSettings.Options, cancellationToken);
     }

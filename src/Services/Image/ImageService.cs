@@ -19,10 +19,10 @@ public class ImageService : IImageService
     }
 
     public Task<Stream?> GetImageByNrAsync(int mand, string size, int bildnr, CancellationToken cancellationToken = default)
-        => GetImageStreamAsync($"image/image/bynr/{mand}/{size}/{bildnr}", cancellationToken);
+        => GetImageStreamAsync($"image/image/bynr/{mand}/{Uri.EscapeDataString(size)}/{bildnr}", cancellationToken);
 
     public Task<Stream?> GetImageByNameAsync(int mand, string size, string bildname, CancellationToken cancellationToken = default)
-        => GetImageStreamAsync($"image/image/byname/{mand}/{size}/{bildname}", cancellationToken);
+        => GetImageStreamAsync($"image/image/byname/{mand}/{Uri.EscapeDataString(size)}/{Uri.EscapeDataString(bildname)}", cancellationToken);
 
     public Task<Stream?> GetLogoByMandantAsync(int mand, CancellationToken cancellationToken = default)
         => GetImageStreamAsync($"image/image/logo/bymand/{mand}", cancellationToken);
@@ -38,12 +38,17 @@ public class ImageService : IImageService
         var response = await _client.GetAsync(requestUri, cancellationToken);
         if (response.StatusCode == HttpStatusCode.NotFound)
         {
+            response.Dispose();
             return null;
         }
 
-        response.EnsureSuccessStatusCode();
-        // The caller owns the returned stream and must dispose it; the response is not disposed
-        // here, so the content stays readable.
+        if (!response.IsSuccessStatusCode)
+        {
+            using (response) response.EnsureSuccessStatusCode();
+        }
+
+        // The caller owns the returned stream and must dispose it; on success the response is not
+        // disposed here, so the content stays readable.
         return await response.Content.ReadAsStreamAsync(cancellationToken);
     }
 }

@@ -45,7 +45,7 @@ public class JobOrderService : IJobOrderService
     /// </summary>
     public async Task<int> InsertJobAsync(AuftragsDataShop auftrag, CancellationToken cancellationToken = default)
     {
-        var response = await _client.PostAsJsonAsync("joborder", auftrag, JsonSettings.Options, cancellationToken);
+        using var response = await _client.PostAsJsonAsync("joborder", auftrag, JsonSettings.Options, cancellationToken);
         response.EnsureSuccessStatusCode();
         return await response.Content.ReadFromJsonAsync<int>(JsonSettings.Options, cancellationToken);
     }
@@ -55,7 +55,7 @@ public class JobOrderService : IJobOrderService
     /// </summary>
     public async Task UpdateJobAsync(AuftragsDataShop auftrag, CancellationToken cancellationToken = default)
     {
-        var response = await _client.PutAsJsonAsync("joborder", auftrag, JsonSettings.Options, cancellationToken);
+        using var response = await _client.PutAsJsonAsync("joborder", auftrag, JsonSettings.Options, cancellationToken);
         response.EnsureSuccessStatusCode();
     }
 
@@ -124,7 +124,7 @@ public class JobOrderService : IJobOrderService
     /// </summary>
     private async Task PutAsync(string requestUri, CancellationToken cancellationToken)
     {
-        var response = await _client.PutAsync(requestUri, null, cancellationToken);
+        using var response = await _client.PutAsync(requestUri, null, cancellationToken);
         response.EnsureSuccessStatusCode();
     }
 }
